@@ -1,0 +1,147 @@
+using System;
+using System.ComponentModel;
+using System.ServiceProcess;
+using Briraria.LockAdaptor;
+using System.Reflection;
+using Briraria.Logging;
+
+namespace WellaTro
+{
+    /// <summary>
+    /// The main service for controlling application verification.
+    /// </summary>
+    public class WellaTro : ServiceBase
+    {
+        #region Fields
+
+        private const string DefaultLoggerName = "DefaultLogger";
+
+        private ILogProvider _logProvider;
+
+        private LockManager _lockManager;
+
+        private IContainer components;
+
+        #endregion
+
+        #region Public methods
+
+        public static string GetServiceDescription()
+        {
+            string version = Assembly.GetExecutingAssembly().GetName().Version.ToString(4);
+
+            string[] versionCodes = version.Split('.');
+            int majorNumber = Convert.ToInt32(versionCodes[2]);
+            int minorNumber = Convert.ToInt32(versionCodes[3]);
+
+            string serviceDescription = String.Format("Version {0} {1} -> Provides lock verification service for all Dorvinex Co. software systems", version, (majorNumber > 0 && minorNumber > 0) ? String.Format(" - Beta {0}", minorNumber) : String.Empty);
+
+            return serviceDescription;
+        }
+
+        public WellaTro()
+        {
+            InitializeComponent();
+            CreateAndConfigureLogProvider();
+        }
+
+        #endregion
+
+        #region Non-Public methods
+
+        private void CreateAndConfigureLogProvider()
+        {
+            // Lower-cased so the setting matches regardless of case. Only this value creates a
+            // provider.
+            string logProviderType = Properties.Settings.Default.LogProviderType.ToLower();
+            if (logProviderType == "tracesourcelogprovider")
+            {
+                _logProvider = new TraceSourceLogProvider();
+                ILogger logger = _logProvider.GetLogger(DefaultLoggerName);
+            }
+        }
+
+        protected override void OnStart(string[] args)
+        {
+            try
+            {
+                // Runs before the lock manager starts, so the description is updated even if the
+                // manager then fails.
+                ChangeServiceDescription();
+                _lockManager = new LockManager(_logProvider);
+                _lockManager.Start();
+            }
+            catch (Exception ex)
+            {
+                _logProvider.Log(string.Format("Error in starting WellaTro \r\n {0}", ex), LogLevel.Error);
+                // Rethrown so the service controller sees the start as failed.
+                throw;
+            }
+        }
+
+        private static void ChangeServiceDescription()
+        {
+            // Any failure here, such as a missing key or no write access, is swallowed so the
+            // service still starts.
+            try
+            {
+                var service = Microsoft.Win32.Registry.LocalMachine
+                    .OpenSubKey("System")
+                    .OpenSubKey("CurrentControlSet")
+                    .OpenSubKey("Services")
+                    .OpenSubKey("WellaTro", true);
+                service.SetValue("Description", GetServiceDescription());
+            }
+            catch
+            {
+            }
+        }
+
+        protected override void OnStop()
+        {
+            _lockManager.Stop();
+            _logProvider.Log("WellaTro stopped successfully.", LogLevel.Info);
+            // Zero reports a clean stop to the service controller.
+            ExitCode = 0;
+        }
+
+        private static string ValidPath(string pathFile)
+        {
+            if (string.IsNullOrEmpty(pathFile)) return string.Empty;
+            if (pathFile.Substring(pathFile.Length - 1, 1) != @"\") return pathFile + @"\";
+            return pathFile;
+        }
+
+        /// <summary> 
+        /// Clean up any resources being used.
+        /// </summary>
+        /// <param name="disposing">true if managed resources should be disposed; otherwise, false.</param>
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing && (components != null))
+            {
+                components.Dispose();
+            }
+            base.Dispose(disposing);
+        }
+
+        #region Component Designer generated code
+
+        /// <summary> 
+        /// Required method for Designer support - do not modify 
+        /// the contents of this method with the code editor.
+        /// </summary>
+        private void InitializeComponent()
+        {
+            //
+            // WellaTro
+            //
+            this.ServiceName = "WellaTro";
+
+        }
+
+        #endregion
+
+        #endregion
+    }
+}
