@@ -46,7 +46,7 @@ namespace Briraria.Lock
                 case VersionType.Expired:
                     return LockStatus.LicenseExpirydate;
                 case VersionType.Licensed:
-                    if (_applicationType == ApplicationType.WinKart && !CheckLicenseForHasCalcService())
+                    if (_applicationType == ApplicationType.WinKartNew && !CheckLicenseForHasCalcService())
                     {
                         return LockStatus.WinKartNotCalcService;
                     }
@@ -80,7 +80,7 @@ namespace Briraria.Lock
 
         private bool CheckLicenseForHasCalcService()
         {
-            if (_applicationType != ApplicationType.WinKart)
+            if (_applicationType != ApplicationType.WinKartNew)
             {
                 return true;
             }
@@ -141,8 +141,8 @@ namespace Briraria.Lock
             }
             // The saved version strings are expected to contain '*', with the version after it.
             // Without a '*', Split gives one element and indexing [1] throws.
-            long tVersion = _applicationType == ApplicationType.TarazArn ||
-                            _applicationType == ApplicationType.TarazArnOffLine
+            long tVersion = _applicationType == ApplicationType.EtsEmployee ||
+                            _applicationType == ApplicationType.EtsEmployeeDesktop
                                     ? Tools.ForceToNumeric(_lastSavedApplicationVersionEmp.Split('*')[1].Trim())
                                     : Tools.ForceToNumeric(_lastSavedApplicationVersionTA.Split('*')[1].Trim());
             return !_applicationVersion.Equals("0") && !string.IsNullOrEmpty(_applicationVersion) &&
@@ -160,7 +160,7 @@ namespace Briraria.Lock
         {
             // For Tatad, the app version with its dots removed must be at least 158; for example
             // 1.5.8 becomes 158. Below that, the older computer id path is used.
-            bool bIsUpdated = _adaptor.ApplicationType == ApplicationType.Tatad && Convert.ToInt32(new SoftwareVersion().GetAppVersion(ApplicationType.Tatad).Replace(".", string.Empty)) >= 158;
+            bool bIsUpdated = _adaptor.ApplicationType == ApplicationType.Wintas && Convert.ToInt32(new SoftwareVersion().GetAppVersion(ApplicationType.Wintas).Replace(".", string.Empty)) >= 158;
 
             string makerName = new GetHardwareInfo().GetSystemInfo("ComputerSystemProduct", "Vendor");
 

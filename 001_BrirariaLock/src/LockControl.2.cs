@@ -28,7 +28,7 @@ namespace Briraria.Lock
             // The app version has its dots removed and is read as one number, so "1.5.2" becomes
             // 152. This is the scale used in the version checks below. A non-numeric version
             // string throws FormatException.
-            int etsLockVersions = Convert.ToInt32((new SoftwareVersion()).GetAppVersion(ApplicationType.ETSTimeAttendance).Replace(".", string.Empty));
+            int etsLockVersions = Convert.ToInt32((new SoftwareVersion()).GetAppVersion(ApplicationType.EtsTimeAttendance).Replace(".", string.Empty));
             StringBuilder sb = new StringBuilder();
             // Every read must match the writer's field order and presence. One skipped or extra
             // field shifts every later length prefix, so the rest of the values and the signature
@@ -161,7 +161,7 @@ namespace Briraria.Lock
         {
             // Dots are stripped before parsing, so "1.5.2" becomes 152, for comparison with the
             // file's format number.
-            int etsLockVersions = Convert.ToInt32((new SoftwareVersion()).GetAppVersion(ApplicationType.ETSEmployee).Replace(".", string.Empty));
+            int etsLockVersions = Convert.ToInt32((new SoftwareVersion()).GetAppVersion(ApplicationType.EtsEmployee).Replace(".", string.Empty));
             StringBuilder sb = new StringBuilder();
             int dataLen = br.ReadInt32();
             sb.Append("CUSTOMERNAME=" + Crypto.RijendaelDecrypt(br.ReadBytes(dataLen), _oldVersion));
@@ -443,7 +443,7 @@ namespace Briraria.Lock
         /// </summary>
         private string GetStpSystemItemsString(BinaryReader br, int version)
         {
-            int stpLockVersions = Convert.ToInt32((new SoftwareVersion()).GetAppVersion(ApplicationType.StpSystem).Replace(".", string.Empty));
+            int stpLockVersions = Convert.ToInt32((new SoftwareVersion()).GetAppVersion(ApplicationType.SmartTraffic).Replace(".", string.Empty));
             StringBuilder sb = new StringBuilder();
             int dataLen = br.ReadInt32();
             sb.Append("CUSTOMERNAME=" + Crypto.RijendaelDecrypt(br.ReadBytes(dataLen), _oldVersion));

@@ -20,7 +20,7 @@ namespace Briraria.Lock
         /// </summary>
         private string GetAccessControlItemsString(BinaryReader br, int version)
         {
-            int selfVersion = Convert.ToInt32(new SoftwareVersion().GetAppVersion(ApplicationType.INNOVA_ACC_CTRL).Replace(".", string.Empty));
+            int selfVersion = Convert.ToInt32(new SoftwareVersion().GetAppVersion(ApplicationType.AccessControl).Replace(".", string.Empty));
 
             StringBuilder stringBuilder = new StringBuilder();
 
@@ -149,7 +149,7 @@ namespace Briraria.Lock
                 // A failed check is logged as Critical with a fixed message. The method then
                 // returns an empty string, and callers have to treat that as a rejected licence.
                 LogProvider.Log(string.Format("GetAccessControlString Error \r\n {0}", "اطلاعات فایل قفل تغییر یافته است"),
-                                     LogLevel.Critical);
+                                     LogLevel.Fatal);
                 return string.Empty;
             }
 
@@ -161,7 +161,7 @@ namespace Briraria.Lock
         /// </summary>
         private string GetWinPayItemsString(BinaryReader br, int version)
         {
-            int selfVersion = Convert.ToInt32(new SoftwareVersion().GetAppVersion(ApplicationType.WINPAY_ATTEND_CTRL).Replace(".", string.Empty));
+            int selfVersion = Convert.ToInt32(new SoftwareVersion().GetAppVersion(ApplicationType.WinPay).Replace(".", string.Empty));
             StringBuilder stringBuilder = new StringBuilder();
 
             //CUSTOMER
@@ -270,7 +270,7 @@ namespace Briraria.Lock
                 // Returns an empty string on a signature mismatch, and the tampering is logged as
                 // Critical.
                 LogProvider.Log(string.Format("GetWinPayString Error \r\n {0}", "اطلاعات فایل قفل تغییر یافته است"),
-                                     LogLevel.Critical);
+                                     LogLevel.Fatal);
                 return string.Empty;
             }
         }
@@ -281,7 +281,7 @@ namespace Briraria.Lock
         /// </summary>
         private string GetStpItemsString(BinaryReader br, int version)
         {
-            int selfVersion = Convert.ToInt32(new SoftwareVersion().GetAppVersion(ApplicationType.WINPAY_STP_CTRL).Replace(".", string.Empty));
+            int selfVersion = Convert.ToInt32(new SoftwareVersion().GetAppVersion(ApplicationType.SmartTraffic).Replace(".", string.Empty));
 
             StringBuilder stringBuilder = new StringBuilder();
 
@@ -390,7 +390,7 @@ namespace Briraria.Lock
                 // Returns an empty string on a signature mismatch, and the tampering is logged as
                 // Critical.
                 LogProvider.Log(string.Format("GetStpString Error \r\n {0}", "اطلاعات فایل قفل تغییر یافته است"),
-                                     LogLevel.Critical);
+                                     LogLevel.Fatal);
                 return string.Empty;
             }
         }
@@ -534,7 +534,7 @@ namespace Briraria.Lock
                 // Returns an empty string on a signature mismatch, and the tampering is logged as
                 // Critical.
                 LogProvider.Log(string.Format("GetWintasString Error \r\n {0}", "اطلاعات فایل قفل تغییر یافته است"),
-                                     LogLevel.Critical);
+                                     LogLevel.Fatal);
                 return string.Empty;
             }
 
@@ -546,7 +546,7 @@ namespace Briraria.Lock
         /// </summary>
         private string GetWinKartNewItemsString(BinaryReader br, int version)
         {
-            int selfVersion = Convert.ToInt32(new SoftwareVersion().GetAppVersion(ApplicationType.WINKERT_NEW).Replace(".", string.Empty));
+            int selfVersion = Convert.ToInt32(new SoftwareVersion().GetAppVersion(ApplicationType.WinKartNew).Replace(".", string.Empty));
 
             StringBuilder stringBuilder = new StringBuilder();
 
@@ -794,7 +794,7 @@ namespace Briraria.Lock
                 // Returns an empty string on a signature mismatch, and the tampering is logged as
                 // Critical.
                 LogProvider.Log(string.Format("GetWinKartNewItemsString Error \r\n {0}", "اطلاعات فایل قفل تغییر یافته است"),
-                                     LogLevel.Critical);
+                                     LogLevel.Fatal);
                 return string.Empty;
             }
         }

@@ -22,7 +22,7 @@ namespace Briraria.Lock
         /// </summary>
         private String GetClubItemsString(BinaryReader br, int version)
         {
-            var _newVersion = Convert.ToInt32(new SoftwareVersion().GetAppVersion(ApplicationType.KioskClub).Replace(".", String.Empty)); 
+            var _newVersion = Convert.ToInt32(new SoftwareVersion().GetAppVersion(ApplicationType.Club).Replace(".", String.Empty)); 
             String Value;
             StringBuilder sb = new StringBuilder();
             int intResultDecryptLenght = br.ReadInt32();
@@ -173,7 +173,7 @@ namespace Briraria.Lock
         /// </summary>
         private String GetSmsServiceItemsString(BinaryReader br, int version)
         {
-            var _newVersion = Convert.ToInt32(new SoftwareVersion().GetAppVersion(ApplicationType.SMSService).Replace(".", String.Empty)); 
+            var _newVersion = Convert.ToInt32(new SoftwareVersion().GetAppVersion(ApplicationType.SmsService).Replace(".", String.Empty)); 
             String Value;
             StringBuilder sb = new StringBuilder();
             int intResultDecryptLenght = br.ReadInt32();
@@ -423,7 +423,7 @@ namespace Briraria.Lock
         /// </summary>
         private String GetParkingItemsString(BinaryReader br, int version)
         {
-            var _newVersion = Convert.ToInt32(new SoftwareVersion().GetAppVersion(ApplicationType.ParkingTool).Replace(".", String.Empty)); 
+            var _newVersion = Convert.ToInt32(new SoftwareVersion().GetAppVersion(ApplicationType.ParkometerNewVersion).Replace(".", String.Empty)); 
             String Value;
             StringBuilder sb = new StringBuilder();
             int intResultDecryptLenght = br.ReadInt32();

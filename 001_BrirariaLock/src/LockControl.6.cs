@@ -242,7 +242,7 @@ namespace Briraria.Lock
         /// </summary>
         private string GetParkometerServiceItemsString(BinaryReader br, int version)
         {
-            int newVersion = Convert.ToInt32(new SoftwareVersion().GetAppVersion(Briraria.LockAdaptor.ApplicationType.ParkomtereServe).Replace(".", ""));
+            int newVersion = Convert.ToInt32(new SoftwareVersion().GetAppVersion(Briraria.LockAdaptor.ApplicationType.ParkometerService).Replace(".", ""));
 
             var strBuilder = new StringBuilder();
 

@@ -262,87 +262,87 @@ namespace Briraria.Lock
 
             switch (ApplicationType)
             {
-                case LockAdaptor.ApplicationType.SchoolCard:
+                case LockAdaptor.ApplicationType.School:
                     result = "SC";
                     break;
-                case LockAdaptor.ApplicationType.ClubCard:
+                case LockAdaptor.ApplicationType.Club:
                     result = "SO";
                     break;
-                case LockAdaptor.ApplicationType.WinCLIENTService:
+                case LockAdaptor.ApplicationType.WinService:
                     result = "SRV";
                     break;
-                case ApplicationType.ParkometerService:
+                case ApplicationType.Parkometer:
                     result = "Parkometer";
                     break;
-                case LockAdaptor.ApplicationType.WinCLIENT:
+                case LockAdaptor.ApplicationType.WebKart:
                     result = "WebReport";
                     break;
-                case LockAdaptor.ApplicationType.WinKart:
                 case LockAdaptor.ApplicationType.WinKartNew:
+                case LockAdaptor.ApplicationType.WinServiceNew:
                     result = "WKNew";
                     break;
-                case LockAdaptor.ApplicationType.CameraArchive_JuniorAndSenior:
+                case LockAdaptor.ApplicationType.Camera:
                     result = "CA";
                     break;
-                case ApplicationType.WinReport:
+                case ApplicationType.Restaurant:
                     result = "WR";
                     break;
-                case ApplicationType.ParkingCard:
+                case ApplicationType.ParkometerNewVersion:
                     result = "PA";
                     break;
                 case LockAdaptor.ApplicationType.KIOSK:
                     result = "KI";
                     break;
-                case LockAdaptor.ApplicationType.StapleBiometry:
+                case LockAdaptor.ApplicationType.Bioka:
                     result = "SE";
                     break;
                 case LockAdaptor.ApplicationType.Mifare:
                     result = "MI";
                     break;
-                case LockAdaptor.ApplicationType.Tabriz:
+                case LockAdaptor.ApplicationType.PublicSystems:
                     result = "PublicSystems";
                     break;
                 case LockAdaptor.ApplicationType.FaceManagement:
                     result = "FMS";
                     break;
-                case LockAdaptor.ApplicationType.Wintasb:
+                case LockAdaptor.ApplicationType.Wintas:
                     result = "WT";
                     break;
-                case LockAdaptor.ApplicationType.OnlineOrOffLinePos:
+                case LockAdaptor.ApplicationType.OfflinePose:
                     result = "OP";
                     break;
-                case LockAdaptor.ApplicationType.GhaemiehSmsService:
+                case LockAdaptor.ApplicationType.SmsService:
                     result = "SS";
                     break;
                 case LockAdaptor.ApplicationType.AccessControl:
                     result = "AC";
                     break;
-                case LockAdaptor.ApplicationType.WinKardPay:
+                case LockAdaptor.ApplicationType.WinPay:
                     result = "WP";
                     break;
-                case LockAdaptor.ApplicationType.STP:
+                case LockAdaptor.ApplicationType.SmartTraffic:
                     result = "STP";
                     break;
-                case LockAdaptor.ApplicationType.TransportMngKiosk:
+                case LockAdaptor.ApplicationType.TransportManagement:
                     result = "TM";
                     break;
                 case ApplicationType.ClockTools:
                     result = "ClockTools";
                     break;
-                case ApplicationType.ParkometerServiceKiosk:
+                case ApplicationType.ParkometerService:
                     result = "PKS";
                     break;
-                case ApplicationType.GuardSystemSmsService:
+                case ApplicationType.GuardSystem:
                     result = "GuardSystem";
                     break;
-                case LockAdaptor.ApplicationType.ETSEmployee:
-                case LockAdaptor.ApplicationType.ETSEmployeeClient:
-                case LockAdaptor.ApplicationType.ETSEmployeeClientChairTable:
+                case LockAdaptor.ApplicationType.EtsEmployee:
+                case LockAdaptor.ApplicationType.EtsEmployeeDesktop:
+                case LockAdaptor.ApplicationType.EtsEmployeeService:
                     result = "ETSEMP";
                     break;
-                case LockAdaptor.ApplicationType.ETSTimeAttendance:
-                case LockAdaptor.ApplicationType.ETSTimeAttendanceClient:
-                case LockAdaptor.ApplicationType.ETSTimeAttendanceClientChairTable:
+                case LockAdaptor.ApplicationType.EtsTimeAttendance:
+                case LockAdaptor.ApplicationType.EtsTimeAttendanceDesktop:
+                case LockAdaptor.ApplicationType.TimeAndAttendanceManager:
                    result = "ETSTA";
                     break;
                 // Callers get an empty string rather than an exception for types not listed here.
@@ -372,14 +372,14 @@ namespace Briraria.Lock
                 lockFileFullName = pathStr + "LockWinKartNew.DLL";
                 if (!IsMainSystemIsWinkart)
                 {
-                    ApplicationType = LockAdaptor.ApplicationType.WinKart;
+                    ApplicationType = LockAdaptor.ApplicationType.WinKartNew;
                     _isNewVersion = true;
                 }
                 if (!File.Exists(lockFileFullName))
                 {
                     // The Persian message text is written in reverse segment order so it reads
                     // correctly right-to-left once formatted.
-                    LogProvider.Log(string.Format("GetlockFileFullName Error \r\n {0}", " موجود نیست " + ApplicationType.ToString() + " فایل قفل مربوط به "), LogLevel.FatalError);
+                    LogProvider.Log(string.Format("GetlockFileFullName Error \r\n {0}", " موجود نیست " + ApplicationType.ToString() + " فایل قفل مربوط به "), LogLevel.Fatal);
                     lockFileFullName = string.Empty;
                 }
             }
@@ -394,87 +394,87 @@ namespace Briraria.Lock
             string result = string.Empty;
             switch (ApplicationType)
             {
-                case LockAdaptor.ApplicationType.SchoolCard:
+                case LockAdaptor.ApplicationType.School:
                     result = "LockSchool.DLL";
                     break;
-                case LockAdaptor.ApplicationType.ClubCard:
+                case LockAdaptor.ApplicationType.Club:
                     result = "LockClub.DLL";
                     break;
-                case LockAdaptor.ApplicationType.WinCLIENTService:
+                case LockAdaptor.ApplicationType.WinService:
                     result = "LockWinService.DLL";
                     break;
-                case ApplicationType.ParkometerService:
+                case ApplicationType.Parkometer:
                     result = "LockParkometer.DLL";
                     break;
-                case LockAdaptor.ApplicationType.WinCLIENT:
+                case LockAdaptor.ApplicationType.WebKart:
                     result = "LockWebKart.DLL";
                     break;
-                case LockAdaptor.ApplicationType.WinKart:
                 case LockAdaptor.ApplicationType.WinKartNew:
+                case LockAdaptor.ApplicationType.WinServiceNew:
                     result = "LockWinKartNew.DLL";
                     break;
-                case LockAdaptor.ApplicationType.CameraArchive_JuniorAndSenior:
+                case LockAdaptor.ApplicationType.Camera:
                     result = "LockCamera.DLL";
                     break;
-                case LockAdaptor.ApplicationType.StapleBiometry:
+                case LockAdaptor.ApplicationType.Bioka:
                     result = "LockBioka.DLL";
                     break;
-                case LockAdaptor.ApplicationType.WinReport:
+                case LockAdaptor.ApplicationType.Restaurant:
                     result = "LockRestaurant.DLL";
                     break;
-                case ApplicationType.ParkingCard:
+                case ApplicationType.ParkometerNewVersion:
                     result = "LockParking.DLL";
                     break;
                 case LockAdaptor.ApplicationType.KIOSK:
                     result = "LockKiosk.DLL";
                     break;
-                case LockAdaptor.ApplicationType.Tabriz:
+                case LockAdaptor.ApplicationType.PublicSystems:
                     result = "LockPublicSystems.DLL";
                     break;
                 case LockAdaptor.ApplicationType.FaceManagement:
                     result = "LockFaceManagement.DLL";
                     break;
-                case LockAdaptor.ApplicationType.Wintasb:
+                case LockAdaptor.ApplicationType.Wintas:
                     result = "LockWintas.DLL";
                     break;
                 case LockAdaptor.ApplicationType.Mifare:
                     result = "LockMifare.DLL";
                     break;
-                case LockAdaptor.ApplicationType.OnlineOrOffLinePos:
+                case LockAdaptor.ApplicationType.OfflinePose:
                     result = "LockOfflinePose.DLL";
                     break;
-                case LockAdaptor.ApplicationType.GhaemiehSmsService:
+                case LockAdaptor.ApplicationType.SmsService:
                     result = "LockSmsService.DLL";
                     break;
                 case LockAdaptor.ApplicationType.AccessControl:
                     result = "LockAccessControl.DLL";
                     break;
-                case LockAdaptor.ApplicationType.WinKardPay:
+                case LockAdaptor.ApplicationType.WinPay:
                     result = "LockWinPay.DLL";
                     break;
-                case LockAdaptor.ApplicationType.STP:
+                case LockAdaptor.ApplicationType.SmartTraffic:
                     result = "LockSTP.DLL";
                     break;
-                case LockAdaptor.ApplicationType.TransportMngKiosk:
+                case LockAdaptor.ApplicationType.TransportManagement:
                     result = "LockTransportManagement.DLL";
                     break;
                 case ApplicationType.ClockTools:
                     result = "LockClockTools.DLL";
                     break;
-                case ApplicationType.ParkometerServiceKiosk:
+                case ApplicationType.ParkometerService:
                     result = "LockParkometerService.DLL";
                     break;
-                case ApplicationType.GuardSystemSmsService:
+                case ApplicationType.GuardSystem:
                     result = "LockGuardSystem.DLL";
                     break;
-                case LockAdaptor.ApplicationType.ETSEmployee:
-                case LockAdaptor.ApplicationType.ETSEmployeeClient:
-                case LockAdaptor.ApplicationType.ETSEmployeeClientChairTable:
+                case LockAdaptor.ApplicationType.EtsEmployee:
+                case LockAdaptor.ApplicationType.EtsEmployeeDesktop:
+                case LockAdaptor.ApplicationType.EtsEmployeeService:
                     result = "LockETSEmployee.DLL";
                     break;
-                case LockAdaptor.ApplicationType.ETSTimeAttendance:
-                case LockAdaptor.ApplicationType.ETSTimeAttendanceClient:
-                case LockAdaptor.ApplicationType.ETSTimeAttendanceClientChairTable:
+                case LockAdaptor.ApplicationType.EtsTimeAttendance:
+                case LockAdaptor.ApplicationType.EtsTimeAttendanceDesktop:
+                case LockAdaptor.ApplicationType.TimeAndAttendanceManager:
                     result = "LockETSTimeAttendance.DLL";
                     break;
                 default:
@@ -526,7 +526,7 @@ namespace Briraria.Lock
                 lock (new object())
                 {
                     _lockStatus = tmpLockStatus;
-                    if (_lockStatus == LockStatus.OK)
+                    if (_lockStatus == LockStatus.Ok)
                         _lastVerifyLockTime = DateTime.Now;
                 }
                 GC.Collect();
@@ -537,7 +537,7 @@ namespace Briraria.Lock
             {
                 // Any failure is reported as ReadError rather than thrown, so callers only ever
                 // see a LockStatus.
-                LogProvider.Log(string.Format("VerifyLock Error \r\n {0}", exp), LogLevel.FatalError);
+                LogProvider.Log(string.Format("VerifyLock Error \r\n {0}", exp), LogLevel.Fatal);
                 return LockStatus.ReadError;
             }
         }
@@ -552,9 +552,9 @@ namespace Briraria.Lock
         {
             data = string.Empty;
             LockStatus dataStatus = VerifyLock(releaseDate);
-            if (_adaptor.LockType == LockType.UseLicenseFile)
+            if (_adaptor.LockType == LockType.KeyLicense)
             {
-                if (dataStatus == LockStatus.LicenseExpirydate || dataStatus == LockStatus.OK || dataStatus == LockStatus.OutOfSupportDate || dataStatus == LockStatus.ValidAmani
+                if (dataStatus == LockStatus.LicenseExpirydate || dataStatus == LockStatus.Ok || dataStatus == LockStatus.OutOfSupportDate || dataStatus == LockStatus.ValidAmani
                     || dataStatus == LockStatus.IncompatibleCurrentApplicationVersionWithLockPermission)
                 {
                     try
@@ -564,7 +564,7 @@ namespace Briraria.Lock
                     }
                     catch (Exception exp)
                     {
-                        LogProvider.Log(string.Format("GetLicenseLockData Error \r\n {0}", exp), LogLevel.FatalError);
+                        LogProvider.Log(string.Format("GetLicenseLockData Error \r\n {0}", exp), LogLevel.Fatal);
                         return LockStatus.ReadError;
                     }
                 }
@@ -572,7 +572,7 @@ namespace Briraria.Lock
             // Reached when the license-file branch did not return. For a license-file lock, any
             // status other than OK or ValidTrial ends here with data empty. Hardware-key locks
             // always go on to read the key's data whatever the status.
-            if (dataStatus != LockStatus.OK && _adaptor.LockType == LockType.UseLicenseFile && dataStatus != LockStatus.ValidTrial)
+            if (dataStatus != LockStatus.Ok && _adaptor.LockType == LockType.KeyLicense && dataStatus != LockStatus.ValidTrial)
             {
                 return dataStatus;
             }
@@ -584,7 +584,7 @@ namespace Briraria.Lock
             }
             catch (Exception exp)
             {
-                LogProvider.Log(string.Format("GetLockData Error \r\n {0}", exp), LogLevel.FatalError);
+                LogProvider.Log(string.Format("GetLockData Error \r\n {0}", exp), LogLevel.Fatal);
                 return LockStatus.ReadError;
             }
         }
@@ -606,7 +606,7 @@ namespace Briraria.Lock
                 }
                 catch (Exception exp)
                 {
-                    LogProvider.Log(string.Format("MaxApplicationInstanceCount Error \r\n {0}", exp), LogLevel.FatalError);
+                    LogProvider.Log(string.Format("MaxApplicationInstanceCount Error \r\n {0}", exp), LogLevel.Fatal);
                     return 0;
                 }
             }
@@ -629,7 +629,7 @@ namespace Briraria.Lock
                 }
                 catch (Exception exp)
                 {
-                    LogProvider.Log(string.Format("MaxApplicationInstanceCount_Employee Error \r\n {0}", exp), LogLevel.FatalError);
+                    LogProvider.Log(string.Format("MaxApplicationInstanceCount_Employee Error \r\n {0}", exp), LogLevel.Fatal);
                     return 0;
                 }
             }
@@ -650,7 +650,7 @@ namespace Briraria.Lock
                 }
                 catch (Exception exp)
                 {
-                    LogProvider.Log(string.Format("MaxApplicationInstanceCount_TimeAttendance Error \r\n {0}", exp), LogLevel.FatalError);
+                    LogProvider.Log(string.Format("MaxApplicationInstanceCount_TimeAttendance Error \r\n {0}", exp), LogLevel.Fatal);
                     return 0;
                 }
             }

@@ -187,7 +187,7 @@ namespace Briraria.Lock
                         if (_adaptorForLicense.ApplicationType == ApplicationType.EtsEmployeeDesktop || _adaptorForLicense.ApplicationType == ApplicationType.EtsTimeAttendanceDesktop)
                         {
                             var CheckDateValid = _adaptorForLicense.VersionType == VersionType.Amani ? _adaptor.ValidUpdateDate != DateTime.MinValue : _adaptorForLicense.ValidUpdateDate != DateTime.MinValue;
-                            if (_adaptorForLicense.VersionType == VersionType.Full && CommonUtility.IsEts(ApplicationType) && !string.IsNullOrEmpty(_applicationVersion) && !_applicationVersion.Equals("0") && CheckDateValid)
+                            if (_adaptorForLicense.VersionType == VersionType.Licensed && CommonUtility.IsEts(ApplicationType) && !string.IsNullOrEmpty(_applicationVersion) && !_applicationVersion.Equals("0") && CheckDateValid)
                                 ConfigToSave = (_adaptorForLicense.VersionType == VersionType.Amani ? _adaptor.ProductId : _adaptorForLicense.ProductId) + "*" + _applicationVersion;
                         }
 
@@ -319,7 +319,7 @@ namespace Briraria.Lock
                     break;
             }
 
-            if (_adaptorForLicense.VersionType == VersionType.Full && _adaptorForLicense.IsAmani)
+            if (_adaptorForLicense.VersionType == VersionType.Licensed && _adaptorForLicense.IsAmani)
             {
                 if (!ld.CheckValidActiveTime(_adaptorForLicense.ValidActiveTime, _adaptorForLicense.FileSerial,
                     _adaptorForLicense.ProductId, _adaptorForLicense.ComputerId))
