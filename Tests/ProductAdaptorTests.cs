@@ -1,0 +1,63 @@
+using System;
+using Briraria.LockAdaptor;
+using Xunit;
+
+namespace Security.Tests
+{
+    public class ProductAdaptorTests
+    {
+        [Fact]
+        public void WebKartRecordBeforeFormat131AllowsOneInstance()
+        {
+            var adaptor = new WebKartLockAdaptor("CUSTOMERNAME=Acme<>HASMORKHASI_MAMOORIAT=True<>HASACTIVEDIRECTORYLOGIN=False<>LOCKTYPE=1");
+            Assert.Equal(1, adaptor.MaxApplicationInstanceCount);
+        }
+
+        [Fact]
+        public void TransportManagementTakesClerkCountAndKeepsReservedItems()
+        {
+            var adaptor = new TransportManagementLockAdaptor("CUSTOMERNAME=Acme<>RESERVEDITEMSBYTE=A1$B2$<>NUMBEROFCLERK=4<>VERSIONTYPE=3<>LOCKTYPE=4");
+            Assert.Equal(4, adaptor.MaxApplicationInstanceCount);
+            Assert.Contains("<>RESERVEDITEMSBYTE=A1$B2$", adaptor.LockData);
+        }
+
+        [Fact]
+        public void ClockToolsLicenceTakesClerkCount()
+        {
+            var adaptor = new ClockToolsLockAdaptor(new[] { "CUSTOMERNAME=Acme", "NUMBEROFCLERK=2", "VERSIONTYPE=3", "LOCKTYPE=4" });
+            Assert.Equal(2, adaptor.MaxApplicationInstanceCount);
+        }
+
+        [Fact]
+        public void ClerkCountThatIsNotANumberStopsTheAdaptor()
+        {
+            Assert.Throws<FormatException>(() => new ClockToolsLockAdaptor("CUSTOMERNAME=Acme<>NUMBEROFCLERK=two"));
+        }
+
+        [Fact]
+        public void EtsEmployeeReadsClerksAndEmployeeServiceInstances()
+        {
+            var adaptor = new ETSEmployeeLockAdapter("CUSTOMERNAME=Acme<>NUMBEROFCLERK=5<>NUMBEROFPERSON=300<>NUMBEROFSERVICEINSTANCE=3<>LOCKTYPE=4");
+            Assert.Equal(5, adaptor.MaxApplicationInstanceCount);
+            Assert.Equal(3, adaptor.MaxETSServiceInstanceCount_Employee);
+            Assert.Equal(0, adaptor.MaxETSServiceInstanceCount_TimeAttendance);
+        }
+
+        [Fact]
+        public void EtsTimeAttendanceReadsServiceInstancesAndPackage()
+        {
+            var adaptor = new ETSTimeAttendanceLockAdapter("CUSTOMERNAME=Acme<>NUMBEROFCLERK=1<>HASSHIFTKAR=True<>NUMBEROFSERVICEINSTANCE=2<>PACKAGENAME=Gold<>YEARLYUSAGEPERMISSION=True<>LOCKTYPE=4");
+            Assert.Equal(2, adaptor.MaxETSServiceInstanceCount_TimeAttendance);
+            Assert.Equal(0, adaptor.MaxETSServiceInstanceCount_Employee);
+            Assert.Equal("Gold", adaptor.PackageName);
+            Assert.True(adaptor.YearlyUsagePermission);
+        }
+
+        [Fact]
+        public void EtsServiceInstanceCountLeftEmptyIsNotSet()
+        {
+            var adaptor = new ETSEmployeeLockAdapter("CUSTOMERNAME=Acme<>NUMBEROFCLERK=5<>NUMBEROFSERVICEINSTANCE=<>LOCKTYPE=4");
+            Assert.Equal(0, adaptor.MaxETSServiceInstanceCount_Employee);
+        }
+    }
+}
