@@ -384,7 +384,7 @@ namespace Briraria.Lock
                         var lockfileBytes = File.ReadAllBytes(lockFileFullName.Trim());
 
                         byte[] lockFileBytesToAnalyse = new byte[lockfileBytes.Length - 10];
-                        var lockFileBytesReversed = lockfileBytes.Reverse().ToArray();
+                        var lockFileBytesReversed = Enumerable.Reverse(lockfileBytes).ToArray();
                         if (isWinKart && lockFileBytesReversed.Length != 0 && lockFileBytesReversed[0] == 42 && lockFileBytesReversed[1] == 42 && lockFileBytesReversed[2] == 42)
                         {
                             Array.Copy(lockFileBytesReversed, 10, lockFileBytesToAnalyse, 0, lockFileBytesReversed.Length - 10);
