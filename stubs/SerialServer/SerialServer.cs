@@ -16,7 +16,7 @@ namespace Stubs
     {
         public static void Main(string[] args)
         {
-            var listener = Start(args.Length > 0 ? int.Parse(args[0]) : 8765);
+            var listener = Start(args.Length > 0 ? int.Parse(args[0]) : 8766);
             Console.WriteLine("serial server stand-in on " + listener.LocalEndpoint);
             Thread.Sleep(Timeout.Infinite);
         }
