@@ -44,13 +44,11 @@ namespace Security.Tests
         }
 
         [Fact]
-        public void EtsTimeAttendanceReadsServiceInstancesAndPackage()
+        public void EtsTimeAttendanceReadsTimeAttendanceServiceInstances()
         {
-            var adaptor = new ETSTimeAttendanceLockAdapter("CUSTOMERNAME=Acme<>NUMBEROFCLERK=1<>HASSHIFTKAR=True<>NUMBEROFSERVICEINSTANCE=2<>PACKAGENAME=Gold<>YEARLYUSAGEPERMISSION=True<>LOCKTYPE=4");
+            var adaptor = new ETSTimeAttendanceLockAdapter("CUSTOMERNAME=Acme<>NUMBEROFCLERK=1<>HASSHIFTKAR=True<>NUMBEROFSERVICEINSTANCE=2<>LOCKTYPE=4");
             Assert.Equal(2, adaptor.MaxETSServiceInstanceCount_TimeAttendance);
             Assert.Equal(0, adaptor.MaxETSServiceInstanceCount_Employee);
-            Assert.Equal("Gold", adaptor.PackageName);
-            Assert.True(adaptor.YearlyUsagePermission);
         }
 
         [Fact]

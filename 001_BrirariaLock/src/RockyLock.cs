@@ -1,45 +1,25 @@
 using Briraria.Logging;
 using R4nd;
-using System.Threading;
 
 namespace Briraria.Lock
 {
-    public class RockyLock : ILock
+    public class RockyLock : DongleLock
     {
-        ILogProvider _LogProvider { get; set; }
-        LockAdaptor.LockAdaptor _adaptor { get; set; }
+        private readonly Rocky _rocky = new Rocky();
+
         public RockyLock(LockAdaptor.LockAdaptor adaptor, ILogProvider logProvider)
+            : base(adaptor, logProvider, LockStatus.FindLockError)
         {
-            _adaptor = adaptor;
-            _LogProvider = logProvider;
         }
-        public LockStatus VerifyLock(string releaseDate)
+
+        protected override int FindDongle(string userKey)
         {
-            // The same named semaphore as TinyLock, so only one process talks to a dongle at a time.
-            using (Semaphore sm = new Semaphore(1, 1, "DongleSemaphore"))
-            {
-                sm.WaitOne();
-                try
-                {
-                    Rocky rocky = new Rocky();
-                    int status = rocky.Find(_adaptor.Userkey);
-                    if (status != 0)
-                    {
-                        _LogProvider.Log(string.Format("VerifyLock RockyLock not found ( Code = {0} )", status), LogLevel.Error);
-                        return LockStatus.FindLockError;
-                    }
-                    if (!rocky.ReadSerialNumber().Equals(_adaptor.SerialNumber))
-                    {
-                        _LogProvider.Log("VerifyLock RockyLock serial number does not match", LogLevel.Error);
-                        return LockStatus.ReadError;
-                    }
-                }
-                finally
-                {
-                    sm.Release(1);
-                }
-            }
-            return LockStatus.Ok;
+            return _rocky.Find(userKey);
+        }
+
+        protected override string ReadSerialNumber()
+        {
+            return _rocky.ReadSerialNumber();
         }
     }
 }

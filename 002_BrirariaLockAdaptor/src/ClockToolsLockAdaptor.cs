@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Text;
 
 namespace Briraria.LockAdaptor
 {
@@ -29,14 +28,6 @@ namespace Briraria.LockAdaptor
             // the key is absent or empty. Text that is not a number throws out of the constructor.
             dictionary.TryGetValue("NUMBEROFCLERK", out Value);
             MaxApplicationInstanceCount = string.IsNullOrEmpty(Value) ? 1 : Convert.ToInt32(Value);
-
-            // Null, empty and "0" count as no reserved data.
-            dictionary.TryGetValue("RESERVEDITEMSBYTE", out Value);
-            if (Value != null && Value != "0" && !string.IsNullOrEmpty(Value))
-            {
-                ReservedItemsLen = Value.Length;
-                ReservedItemsByte = Encoding.BigEndianUnicode.GetBytes(Value);
-            }
         }
     }
 }

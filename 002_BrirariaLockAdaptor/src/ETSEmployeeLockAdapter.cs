@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Text;
 
 namespace Briraria.LockAdaptor
 {
@@ -33,13 +32,6 @@ namespace Briraria.LockAdaptor
             // A missing or empty count gives 0, which LockControl takes as "not set".
             dictionary.TryGetValue("NUMBEROFSERVICEINSTANCE", out Value);
             MaxETSServiceInstanceCount_Employee = string.IsNullOrEmpty(Value) ? 0 : Convert.ToInt32(Value);
-
-            dictionary.TryGetValue("RESERVEDITEMSBYTE", out Value);
-            if (Value != null && Value != "0" && !string.IsNullOrEmpty(Value))
-            {
-                ReservedItemsLen = Value.Length;
-                ReservedItemsByte = Encoding.BigEndianUnicode.GetBytes(Value);
-            }
         }
     }
 }

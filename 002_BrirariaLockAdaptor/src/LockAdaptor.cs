@@ -83,6 +83,13 @@ namespace Briraria.LockAdaptor
             FileSerial = GetValue("FILESERIAL");
             ComputerId = GetValue("COMPUTERID");
             ProductId = GetValue("PRODUCTID");
+            // Null, empty and "0" count as no reserved data; a product adaptor may read the string further.
+            string reservedItems = GetValue("RESERVEDITEMSBYTE");
+            if (!string.IsNullOrEmpty(reservedItems) && reservedItems != "0")
+            {
+                ReservedItemsLen = reservedItems.Length;
+                ReservedItemsByte = Encoding.BigEndianUnicode.GetBytes(reservedItems);
+            }
         }
 
         protected virtual string CreateLockData()
