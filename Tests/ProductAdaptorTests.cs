@@ -57,5 +57,13 @@ namespace Security.Tests
             var adaptor = new ETSEmployeeLockAdapter("CUSTOMERNAME=Acme<>NUMBEROFCLERK=5<>NUMBEROFSERVICEINSTANCE=<>LOCKTYPE=4");
             Assert.Equal(0, adaptor.MaxETSServiceInstanceCount_Employee);
         }
+
+        [Fact]
+        public void SchoolAndClubNameTheirCustomerUnderTheirOwnKey()
+        {
+            Assert.Equal("Alborz School", new SchoolLockAdaptor("SCHOOLNAME=Alborz School<>SCHOOLCODE=7<>LOCKTYPE=3").CustomerName);
+            Assert.Equal("Sona", new ClubLockAdaptor("SONANAME=Sona<>SONACODE=2<>LOCKTYPE=3").CustomerName);
+            Assert.Equal("Acme", new ClubLockAdaptor(new[] { "CUSTOMERNAME=Acme", "LOCKTYPE=4" }).CustomerName);
+        }
     }
 }

@@ -15,7 +15,7 @@ namespace Briraria.LockAdaptor
         protected Dictionary<string, string> dictionary = new Dictionary<string, string>();
 
         public ApplicationType ApplicationType { get; set; }
-        public string CustomerName { get; private set; }
+        public string CustomerName { get; protected set; }
         public string SerialNumber { get; private set; }
         public string Userkey { get; private set; }
         public string HDDSerialNo { get; private set; } = string.Empty;
