@@ -129,10 +129,18 @@ namespace System.Management
 
         /// <summary>
         /// WMI's ProcessorId: CPUID leaf 1's EDX then EAX in hex, here rebuilt from the flags and the
-        /// family, model and stepping. Null for a processor that reports none of them (not x86).
+        /// family, model and stepping. An Arm processor's is its Main ID register, rebuilt from the
+        /// implementer, variant, architecture, part and revision. Null for one that reports neither set.
         /// </summary>
         private static string ProcessorId(Dictionary<string, string> processor)
         {
+            if (processor.ContainsKey("CPU implementer") && processor.ContainsKey("CPU part"))
+            {
+                Func<string, uint> field = name => Convert.ToUInt32(processor[name], processor[name].StartsWith("0x") ? 16 : 10);
+                var mainId = field("CPU implementer") << 24 | field("CPU variant") << 20 | field("CPU architecture") << 16 |
+                             field("CPU part") << 4 | field("CPU revision");
+                return mainId.ToString("X16");
+            }
             if (!processor.ContainsKey("cpu family") || !processor.ContainsKey("flags"))
             {
                 return null;
