@@ -29,27 +29,14 @@ namespace Security.Tests
         }
 
         [Fact]
-        public void SuperProLockRefusesUnitNotFound()
+        public void DriverDonglesRefuseWithTheirOwnStatusAndLogWhy()
         {
             var log = new ListLogProvider();
             Assert.Equal(LockStatus.NotFound, new SuperProLock(Adaptor, log).VerifyLock(null));
-            Assert.Contains("SuperProLock not found", Assert.Single(log.Messages));
-        }
-
-        [Fact]
-        public void RockyLockRefusesFindLockError()
-        {
-            var log = new ListLogProvider();
             Assert.Equal(LockStatus.FindLockError, new RockyLock(Adaptor, log).VerifyLock(null));
-            Assert.Contains("RockyLock not found", Assert.Single(log.Messages));
-        }
-
-        [Fact]
-        public void SafeLockRefusesNotFound()
-        {
-            var log = new ListLogProvider();
             Assert.Equal(LockStatus.NotFound, new SafeLock(Adaptor, log).VerifyLock(null));
-            Assert.Contains("SafeLock not found", Assert.Single(log.Messages));
+            Assert.Collection(log.Messages, m => Assert.Contains("SuperProLock not found", m),
+                              m => Assert.Contains("RockyLock not found", m), m => Assert.Contains("SafeLock not found", m));
         }
     }
 }
