@@ -1,5 +1,7 @@
 using System.IO;
+using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
 using Briraria.Lock;
 using Briraria.LockAdaptor;
 using Briraria.Logging;
@@ -81,6 +83,27 @@ namespace Security.Tests
             finally
             {
                 manager.Stop();
+            }
+        }
+
+        [Fact]
+        public void Service_LogProviderSettingOfAnotherValue_StartReportsTheRealErrorAndStops()
+        {
+            WellaTro.Properties.Settings.Default["LogProviderType"] = "None";
+            var portTaken = new TcpListener(IPAddress.Loopback, WellaTro.Properties.Settings.Default.LockManagerPort);
+            portTaken.Start();
+            try
+            {
+                var service = new WellaTro.WellaTro();
+                const BindingFlags flags = BindingFlags.NonPublic | BindingFlags.Instance;
+                var error = Assert.Throws<TargetInvocationException>(() => typeof(WellaTro.WellaTro).GetMethod("OnStart", flags).Invoke(service, new object[] { new string[0] }));
+                Assert.IsType<SocketException>(error.InnerException);
+                typeof(WellaTro.WellaTro).GetMethod("OnStop", flags).Invoke(service, null);
+            }
+            finally
+            {
+                portTaken.Stop();
+                WellaTro.Properties.Settings.Default["LogProviderType"] = "TraceSourceLogProvider";
             }
         }
     }

@@ -51,10 +51,11 @@ namespace WellaTro
 
         private void CreateAndConfigureLogProvider()
         {
-            // Lower-cased so the setting matches regardless of case. Only this value creates a
-            // provider.
+            // Lower-cased so the setting matches regardless of case. TraceSourceLogProvider is the
+            // only provider, and the service, its lock manager and every lock log through it, so
+            // another value falls back to it rather than leaving none.
             string logProviderType = Properties.Settings.Default.LogProviderType.ToLower();
-            if (logProviderType == "tracesourcelogprovider")
+            if (logProviderType == "tracesourcelogprovider" || _logProvider == null)
             {
                 _logProvider = new TraceSourceLogProvider();
                 ILogger logger = _logProvider.GetLogger(DefaultLoggerName);
@@ -85,12 +86,11 @@ namespace WellaTro
             // service still starts.
             try
             {
-                var service = Microsoft.Win32.Registry.LocalMachine
-                    .OpenSubKey("System")
-                    .OpenSubKey("CurrentControlSet")
-                    .OpenSubKey("Services")
-                    .OpenSubKey("WellaTro", true);
-                service.SetValue("Description", GetServiceDescription());
+                using (var system = Microsoft.Win32.Registry.LocalMachine.OpenSubKey("System"))
+                using (var controlSet = system.OpenSubKey("CurrentControlSet"))
+                using (var services = controlSet.OpenSubKey("Services"))
+                using (var service = services.OpenSubKey("WellaTro", true))
+                    service.SetValue("Description", GetServiceDescription());
             }
             catch
             {
