@@ -33,7 +33,7 @@ namespace Briraria.Lock
             }
 
             // A null input is swallowed by the catch above but throws here.
-            return value.ToUpper(); ;
+            return value.ToUpper();
         }
     }
 }

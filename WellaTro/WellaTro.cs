@@ -31,10 +31,10 @@ namespace WellaTro
             string version = Assembly.GetExecutingAssembly().GetName().Version.ToString(4);
 
             string[] versionCodes = version.Split('.');
-            int majorNumber = Convert.ToInt32(versionCodes[2]);
-            int minorNumber = Convert.ToInt32(versionCodes[3]);
+            int buildNumber = Convert.ToInt32(versionCodes[2]);
+            int revisionNumber = Convert.ToInt32(versionCodes[3]);
 
-            string serviceDescription = String.Format("Version {0} {1} -> Provides lock verification service for all Dorvinex Co. software systems", version, (majorNumber > 0 && minorNumber > 0) ? String.Format(" - Beta {0}", minorNumber) : String.Empty);
+            string serviceDescription = String.Format("Version {0} {1} -> Provides lock verification service for all Dorvinex Co. software systems", version, (buildNumber > 0 && revisionNumber > 0) ? String.Format(" - Beta {0}", revisionNumber) : String.Empty);
 
             return serviceDescription;
         }
@@ -58,7 +58,7 @@ namespace WellaTro
             if (logProviderType == "tracesourcelogprovider" || _logProvider == null)
             {
                 _logProvider = new TraceSourceLogProvider();
-                ILogger logger = _logProvider.GetLogger(DefaultLoggerName);
+                _logProvider.GetLogger(DefaultLoggerName);
             }
         }
 
